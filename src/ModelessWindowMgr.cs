@@ -92,7 +92,7 @@ namespace WpfModelessMgr
     {
       // FirstOrDefault yields null when nothing matches, so this list always holds one element;
       // RemoveThese skips closing a null entry and only calls Remove with it.
-      List<IModelessWindow> windows = new List<IModelessWindow>() { Enumerable.FirstOrDefault(Windows, x => typeof(Window).GetProperty(IDProperty).GetValue(x).Equals(id)) };
+      List<IModelessWindow> windows = new List<IModelessWindow>() { Enumerable.FirstOrDefault(Windows, x => HasID(x, id)) };
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
     }
@@ -104,7 +104,7 @@ namespace WpfModelessMgr
     public void RemoveLastWithID(object id)
     {
       // Like RemoveFirstWithID, the list always has one element, null when no window matches.
-      List<IModelessWindow> windows = new List<IModelessWindow>() { Enumerable.LastOrDefault(Windows, x => typeof(Window).GetProperty(IDProperty).GetValue(x).Equals(id)) };
+      List<IModelessWindow> windows = new List<IModelessWindow>() { Enumerable.LastOrDefault(Windows, x => HasID(x, id)) };
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
     }
@@ -115,11 +115,21 @@ namespace WpfModelessMgr
     /// <param name="id">The ID to use</param>
     public void RemoveAllWithID(object id)
     {
-      // The ID is read through Window's reflected property, so IDProperty must name a public
-      // property of System.Windows.Window; a null property value or unknown name throws here.
-      List<IModelessWindow> windows = Enumerable.ToList(Enumerable.Where(Windows, x => typeof(Window).GetProperty(IDProperty).GetValue(x).Equals(id)));
+      List<IModelessWindow> windows = Enumerable.ToList(Enumerable.Where(Windows, x => HasID(x, id)));
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
+    }
+
+    /// <summary>
+    /// Tells whether a window's ID equals id.  IDString and IDInt are read through IModelessWindow
+    /// (as Find does), other names as Window properties; a null ID value is no match.
+    /// </summary>
+    /// <param name="window">The managed window.</param>
+    /// <param name="id">The ID to compare with.</param>
+    private bool HasID(IModelessWindow window, object id)
+    {
+      Type idType = new string[] { "IDString", "IDInt" }.Contains(this.IDProperty) ? typeof(IModelessWindow) : typeof(Window);
+      return object.Equals(idType.GetProperty(IDProperty).GetValue(window), id);
     }
 
     /// <summary>
@@ -209,23 +219,22 @@ namespace WpfModelessMgr
         }
         else
         {
-          // A new window matching an open one is always closed, both when replacing and when
-          // blocking.
           if ((found = this.Find(window)) != null)
           {
             // already have a matching dialog open
-            ((Window)window).Close();
-            // Cleared so the replace branch below goes on with the new request and the block
-            // branch keeps only found.
-            window = null;
-            // Replacing closes the old dialog and then shows a fresh one; callers then get a new
-            // window, not the old one.
+            // Replacing closes the old dialog and shows the new one in its place.
             if (this.ReplaceIfOpen)
             {
               ((Window)found).Close();
               Windows.Remove(found);
               found = null;
               addit = true;
+            }
+            else
+            {
+              // Blocking closes the new window; the open one comes forward below.
+              ((Window)window).Close();
+              window = null;
             }
           }
           else
