@@ -60,10 +60,6 @@ namespace WpfModelessMgr.Example
     {
       NotesDialog notes = new NotesDialog() { IDString = "notes" };
       this.dialogs.Add(this, notes);
-      // The manager keeps what it was given until told, so a dialog it showed is dropped when it
-      // closes; a blocked one was closed unshown and is not tracked.
-      if (notes.Visibility == Visibility.Visible)
-        notes.Closed += (sender, e) => this.dialogs.RemoveAllWithID(notes.IDString);
     }
   }
 

@@ -245,6 +245,8 @@ namespace WpfModelessMgr
           // HandleModeless runs before Show so the Owner and its Closing handler are set first.
           window.HandleModeless(owner);
           Windows.Add(window);
+          // A dialog that closes (e.g. by its close button) leaves the list, so it no longer matches.
+          ((Window)window).Closed += (sender, e) => Windows.Remove((IModelessWindow)sender);
           if (showNow)
             ((Window)window).Show();
         }
@@ -253,7 +255,7 @@ namespace WpfModelessMgr
           // Only reached when a match was found and ReplaceIfOpen is false, so found is non-null
           // here.
           Window foundWindow = (Window)found;
-          if (foundWindow.Visibility == Visibility.Collapsed)
+          if (foundWindow.Visibility != Visibility.Visible)
             foundWindow.Show();
           // A minimized window is restored rather than focused; focus follows the state change.
           if (foundWindow.WindowState == WindowState.Minimized)

@@ -133,6 +133,16 @@ namespace WpfModelessMgr.Tests
         Assert.Equal(Visibility.Visible, open.Visibility);
         Assert.Equal(WindowState.Normal, open.WindowState);
 
+        // A hidden dialog is shown again; one the user closed no longer blocks a new request.
+        open.Hide();
+        mgr.Add(owner, new TestDialog("notes"));
+        Assert.Equal(Visibility.Visible, open.Visibility);
+        open.Close();
+        TestDialog reopened = new TestDialog("notes");
+        mgr.Add(owner, reopened);
+        AssertOpen(reopened);
+        Assert.Equal(Visibility.Visible, reopened.Visibility);
+
         // IDInt 42 is the same ID as IDString "42".
         TestDialog byInt = new TestDialog() { IDInt = 42 }, byString = new TestDialog("42");
         mgr.Add(owner, byInt);
