@@ -76,7 +76,7 @@ namespace WpfModelessMgr
     {
       // Works on a filtered copy because RemoveThese removes each entry from Windows while it
       // iterates; nulls are dropped here and then cleared below.
-      List<IModelessWindow> windows = Enumerable.ToList(Enumerable.Where(Windows, x => x != null));
+      List<IModelessWindow> windows = Windows.Where(x => x != null).ToList();
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
 
@@ -92,7 +92,7 @@ namespace WpfModelessMgr
     {
       // FirstOrDefault yields null when nothing matches, so this list always holds one element;
       // RemoveThese skips closing a null entry and only calls Remove with it.
-      List<IModelessWindow> windows = new List<IModelessWindow>() { Enumerable.FirstOrDefault(Windows, x => HasID(x, id)) };
+      List<IModelessWindow> windows = new List<IModelessWindow>() { Windows.FirstOrDefault(x => HasID(x, id)) };
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
     }
@@ -104,7 +104,7 @@ namespace WpfModelessMgr
     public void RemoveLastWithID(object id)
     {
       // Like RemoveFirstWithID, the list always has one element, null when no window matches.
-      List<IModelessWindow> windows = new List<IModelessWindow>() { Enumerable.LastOrDefault(Windows, x => HasID(x, id)) };
+      List<IModelessWindow> windows = new List<IModelessWindow>() { Windows.LastOrDefault(x => HasID(x, id)) };
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
     }
@@ -115,7 +115,7 @@ namespace WpfModelessMgr
     /// <param name="id">The ID to use</param>
     public void RemoveAllWithID(object id)
     {
-      List<IModelessWindow> windows = Enumerable.ToList(Enumerable.Where(Windows, x => HasID(x, id)));
+      List<IModelessWindow> windows = Windows.Where(x => HasID(x, id)).ToList();
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
     }
@@ -140,7 +140,7 @@ namespace WpfModelessMgr
     {
       // Matches the exact runtime type only; subclasses of windowType are not found. The list
       // always holds one element, possibly null.
-      List<IModelessWindow> windows = new List<IModelessWindow>() { Enumerable.FirstOrDefault(Windows, x => x.GetType() == windowType) };
+      List<IModelessWindow> windows = new List<IModelessWindow>() { Windows.FirstOrDefault(x => x.GetType() == windowType) };
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
     }
@@ -151,7 +151,7 @@ namespace WpfModelessMgr
     /// <param name="windowType">The type of modeless window.</param>
     public void RemoveLastWindowOfType(Type windowType)
     {
-      List<IModelessWindow> windows = new List<IModelessWindow>() { Enumerable.LastOrDefault(Windows, x => x.GetType() == windowType) };
+      List<IModelessWindow> windows = new List<IModelessWindow>() { Windows.LastOrDefault(x => x.GetType() == windowType) };
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
     }
@@ -162,7 +162,7 @@ namespace WpfModelessMgr
     /// <param name="windowType">The type of modeless dialog window.</param>
     public void RemoveAllWindowsOfType(Type windowType)
     {
-      List<IModelessWindow> windows = Enumerable.ToList(Enumerable.Where(Windows, x => x.GetType() == windowType));
+      List<IModelessWindow> windows = Windows.Where(x => x.GetType() == windowType).ToList();
       if (windows != null && windows.Count > 0)
         RemoveThese(windows);
     }
@@ -278,7 +278,6 @@ namespace WpfModelessMgr
     protected IModelessWindow Find(IModelessWindow window)
     {
       IModelessWindow rv = null;
-      Window inWindow = (Window)window;
       try
       {
         // IDString and IDInt belong to the interface, not to Window, so they are read through
@@ -289,14 +288,14 @@ namespace WpfModelessMgr
           string id = typeof(IModelessWindow).GetProperty(IDProperty).GetValue(window).ToString();
           // Because of the OR, any open window with the same IDString or the same IDInt counts as
           // a match.
-          rv = Enumerable.FirstOrDefault(Windows, x => (x.IDString == id || x.IDInt.ToString() == id));
+          rv = Windows.FirstOrDefault(x => (x.IDString == id || x.IDInt.ToString() == id));
         }
         else
         {
           // Other names are read as Window properties; if a value is null, Equals throws and the
           // catch below turns it into no match.
           object searchProp = typeof(Window).GetProperty(IDProperty).GetValue(window);
-          rv = Enumerable.FirstOrDefault(Windows, 
+          rv = Windows.FirstOrDefault(
             x => typeof(Window).GetProperty(IDProperty).GetValue(x).Equals(searchProp));
         }
       }
