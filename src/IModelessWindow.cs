@@ -78,7 +78,7 @@ namespace WpfModelessMgr
     /// </summary>
     /// <returns>Generally the dialog result if the action can support a dialog result,
     /// otherwise null or prompts whether to close the dialog if edit in process.</returns>
-    System.Nullable<bool> ShowDialog();
+    bool? ShowDialog();
 
     /// <summary>
     /// Optional string ID.  Applications can concatenate this and/or the integer ID
