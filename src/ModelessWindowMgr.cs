@@ -187,7 +187,7 @@ namespace WpfModelessMgr
     }
 
 
-    #endregion Shuwdown Methods
+    #endregion Shutdown Methods
 
     #region Add Methods
     /// <summary>
